@@ -3,6 +3,7 @@ using System.IO;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.PlatformAbstractions;
+using QuaraNo.Cms.Builders;
 
 namespace QuaraNo.Cms.Testing.Host
 {

@@ -20,7 +20,7 @@ namespace QuaraNo.Cms.Testing.Host.Import
         [JsonProperty("Authorization", NullValueHandling = NullValueHandling.Ignore)]
         public List<CmsDumpDomainAuthorization>? Authorization { get; set; }
         [JsonProperty("Accounts", NullValueHandling = NullValueHandling.Ignore)]
-        public List<CmsDumpAccount>? Accounts { get; set; }
+        public List<CmsDumpDomainAccount>? Accounts { get; set; }
         [JsonProperty("DNS", NullValueHandling = NullValueHandling.Ignore)]
         public List<CmsDumpDomainDns>? Dns { get; set; }
         [JsonProperty("Id", NullValueHandling = NullValueHandling.Ignore)]

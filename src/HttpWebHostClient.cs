@@ -91,13 +91,13 @@ namespace QuaraNo.Cms.Testing.Host
                 }
             }
 
-            // For a rooted path baseAddress stays the server address; for an absolute URL
-            // TryCreate replaces it with that URL. Either way only the host is kept, so cookies
-            // are matched by host under http. For a relative path without a leading slash the
-            // server address is used unchanged.
-            if (path.StartsWith("/") || Uri.TryCreate(path, UriKind.Absolute, out baseAddress))
+            // For a rooted path the server address is taken; for an absolute URL that URL. Either
+            // way only the host is kept, so cookies are matched by host under http. For a relative
+            // path without a leading slash the server address is used unchanged.
+            Uri absoluteUri = null;
+            if (path.StartsWith("/") || Uri.TryCreate(path, UriKind.Absolute, out absoluteUri))
             {
-                baseAddress = new Uri("http://" + baseAddress.Host);
+                baseAddress = new Uri("http://" + (absoluteUri ?? baseAddress).Host);
             }
 
             // Setting Cookies to null turns off both sending cookies here and, in
@@ -116,7 +116,7 @@ namespace QuaraNo.Cms.Testing.Host
         /// </summary>
         protected virtual void UpdateCookies(string url, HttpResponseMessage response)
         {
-            if (response.Headers.Contains(HeaderNames.SetCookie))
+            if (Cookies != null && response.Headers.Contains(HeaderNames.SetCookie))
             {
                 var dummyUrl = response.RequestMessage?.RequestUri ?? GetBaseAddress();
                 Uri selfUri = new Uri(dummyUrl, "/");
@@ -424,12 +424,11 @@ namespace QuaraNo.Cms.Testing.Host
             response.Status = responseMessage.StatusCode;
 
             // Returns the cookies valid for the final request URI after redirects, not just those
-            // set by this response.
-            var cookies = Cookies.GetCookies(responseMessage.RequestMessage.RequestUri);
-            // ToDictionary throws if two cookies with the same name match this URI, for example
-            // from different paths.
-            response.Cookies = cookies.ToDictionary(c => c.Name, v => v.Value);
-            if (response.Cookies.ContainsKey(SessionCookieKey))
+            // set by this response. Where two cookies with the same name match this URI, for
+            // example from different paths, the first listed, of the longer path, is kept.
+            var cookies = Cookies?.GetCookies(responseMessage.RequestMessage.RequestUri);
+            response.Cookies = cookies?.GroupBy(c => c.Name).ToDictionary(g => g.Key, g => g.First().Value);
+            if (response.Cookies?.ContainsKey(SessionCookieKey) == true)
                 response.SessionCookie = response.Cookies[SessionCookieKey];
 
             // Only response headers are copied; content headers such as Content-Type are not
@@ -447,9 +446,9 @@ namespace QuaraNo.Cms.Testing.Host
             response.RequestUri = responseMessage.RequestMessage.RequestUri;
             response.Status = responseMessage.StatusCode;
 
-            var cookies = Cookies.GetCookies(responseMessage.RequestMessage.RequestUri);
-            response.Cookies = cookies.ToDictionary(c => c.Name, v => v.Value);
-            if (response.Cookies.ContainsKey(SessionCookieKey))
+            var cookies = Cookies?.GetCookies(responseMessage.RequestMessage.RequestUri);
+            response.Cookies = cookies?.GroupBy(c => c.Name).ToDictionary(g => g.Key, g => g.First().Value);
+            if (response.Cookies?.ContainsKey(SessionCookieKey) == true)
                 response.SessionCookie = response.Cookies[SessionCookieKey];
 
             response.Headers = responseMessage.Headers.ToDictionary(h => h.Key, h => h.Value?.ToArray());

@@ -39,6 +39,34 @@ namespace QuaraNo.Cms.Testing.Host.Tests
         }
 
         [Fact]
+        public void Get_TakesRelativeAndAbsolutePaths()
+        {
+            client.Get("/page");
+            Assert.Equal("ws=abc", client.Get("cookie").Data);
+            Assert.Equal("ws=abc", client.Get("http://localhost/cookie").Data);
+        }
+
+        [Fact]
+        public void Get_WithCookiesOff_SendsAndStoresNone()
+        {
+            client.Cookies = null;
+            var page = client.Get<EchoModel>("/json");
+            Assert.Null(page.Cookies);
+            var response = client.Get("/page");
+            Assert.Equal("page body", response.Data);
+            Assert.Null(response.Cookies);
+            Assert.Null(response.SessionCookie);
+        }
+
+        [Fact]
+        public void Get_OneCookieNameOnTwoPaths_KeepsTheLongerPath()
+        {
+            client.Get("/dup");
+            Assert.Equal("sub", client.Get("/dup").Cookies["a"]);
+            Assert.Equal("sub", client.Get<string>("/dup").Cookies["a"]);
+        }
+
+        [Fact]
         public void GetJsonAndPostBody_ReadTheBodyAsModel()
         {
             var json = client.Get<EchoModel>("/json");

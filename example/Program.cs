@@ -46,6 +46,7 @@ namespace QuaraNo.Cms.Testing.Host.Example
     {
         public static void Main()
         {
+            // The content root is the program's folder, whose appsettings.json keeps the log to warnings.
             using (var host = new UnitTestWebHost<ExampleStartup>(AppContext.BaseDirectory, "localhost"))
             {
                 var client = new HttpWebHostClient(host);

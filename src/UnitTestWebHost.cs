@@ -85,6 +85,7 @@ namespace QuaraNo.Cms.Testing.Host
                 .ConfigureWebHost(webHost => {
                     webHost
                         .UseTestServer()
+                        .UseContentRoot(contentPath)
                         .UseEnvironment("staging")
                         .ConfigureAppConfiguration((hostingContext, config) => {
                             var env = hostingContext.HostingEnvironment;
@@ -107,12 +108,11 @@ namespace QuaraNo.Cms.Testing.Host
         }
 
         /// <summary>
-        /// async void: Dispose returns before StopAsync finishes, so Host may still be set just
-        /// after the call, and exceptions are not seen by the caller.
+        /// Blocks until the host has stopped; a second call does nothing.
         /// </summary>
-        public virtual async void Dispose()
+        public virtual void Dispose()
         {
-            await Host.StopAsync();
+            Host?.StopAsync().GetAwaiter().GetResult();
             Host?.Dispose();
             Host = null;
         }

@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -17,7 +17,7 @@ namespace QuaraNo.Cms.Testing.Host.Tests
         }
 
         [Fact]
-        public void Host_ReadsBothSettingsFilesOfItsContentPath_AndStopsOnDispose()
+        public async Task Host_ReadsBothSettingsFilesOfItsContentPath_AndStopsOnDispose()
         {
             var contentPath = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllText(Path.Combine(contentPath, "appsettings.json"), "{ \"Plain\": \"json\" }");
@@ -27,7 +27,7 @@ namespace QuaraNo.Cms.Testing.Host.Tests
                 var host = new UnitTestWebHost<TestStartup>(contentPath, "localhost");
                 Assert.Equal("json", ReadSetting(host, "Plain"));
                 Assert.Equal("staging", ReadSetting(host, "Staged"));
-                Assert.Contains("\"path\":\"/json\"", host.CreateClient().GetStringAsync("/json").Result);
+                Assert.Contains("\"path\":\"/json\"", await host.CreateClient().GetStringAsync("/json"));
 
                 host.Dispose();
                 Assert.Null(host.Host);

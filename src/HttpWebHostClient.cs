@@ -118,8 +118,8 @@ namespace QuaraNo.Cms.Testing.Host
         {
             if (Cookies != null && response.Headers.Contains(HeaderNames.SetCookie))
             {
-                var dummyUrl = response.RequestMessage?.RequestUri ?? GetBaseAddress();
-                Uri selfUri = new Uri(dummyUrl, "/");
+                var requestUri = response.RequestMessage?.RequestUri ?? GetBaseAddress();
+                Uri rootUri = new Uri(requestUri, "/");
                 var setCookieHeaderValues = response.Headers.GetValues(HeaderNames.SetCookie);
                 foreach (var current in setCookieHeaderValues)
                 {
@@ -133,14 +133,14 @@ namespace QuaraNo.Cms.Testing.Host
                         // expired so the container drops it rather than keeping an empty cookie.
                         if (kvs.Length > 1 && !String.IsNullOrEmpty(kvs[1]))
                         {
-                            Cookies.SetCookies(selfUri, current);
+                            Cookies.SetCookies(rootUri, current);
                         }
                         else
                         {
                             var key = kvs[0];
                             if (key != null && key.Length > 0)
                             {
-                                Cookies.SetCookies(selfUri, key + "=; expires=Thu, 01 Jan 1970 00:00:00 GMT");
+                                Cookies.SetCookies(rootUri, key + "=; expires=Thu, 01 Jan 1970 00:00:00 GMT");
                             }
                         }        
                     }
